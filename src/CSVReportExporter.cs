@@ -503,9 +503,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
                 // Below is actually a different trim method to .Trim(Char[] c)
                 // The reason for the switch is because if the delimiter was a space (" "), then the results would have been corrupted. 
                 // This fixes that. It shouldnt remove any information from a properly formated report properties output
-                reportPropertiesHeaderString.TrimEnd(delimiter.ToCharArray());  // remove the final trailing delimiter                                                                   
-                // Another delimiter is added after the header's own trailing one, so the header
-                // row ends with two delimiters, e.g. "A","B",, for a comma.
+                reportPropertiesHeaderString = reportPropertiesHeaderString.TrimEnd(delimiter.ToCharArray());  // remove the final trailing delimiter                                                                   
                 output.AppendFormat("{0}{1}", reportPropertiesHeaderString, delimiter);
             }
 
@@ -521,9 +519,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
                     if (items != null)
                     {
                         headerOutput = items.ToString(); //Create a string for an array of the header objects
-                        // The result of TrimEnd is discarded here too, so the header text is
-                        // written unchanged.
-                        headerOutput.TrimEnd(delimiter.ToCharArray());
+                        headerOutput = headerOutput.TrimEnd(delimiter.ToCharArray());
                         if (!string.IsNullOrEmpty(headerOutput))
                         {
                             output.AppendFormat("{0}{1}", headerOutput, delimiter);                            
@@ -554,7 +550,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
                     // Below is actually a different trim method to .Trim(Char[] c)
                     // The reason for the switch is because if the delimiter was a space (" "), then the results would have been corrupted. 
                     // This fixes that. It shouldnt remove any information from a properly formated report properties output
-                    reportPropertiesOutputString.TrimEnd(delimiter.ToCharArray());  // remove the final trailing delimiter                                                                   
+                    reportPropertiesOutputString = reportPropertiesOutputString.TrimEnd(delimiter.ToCharArray());  // remove the final trailing delimiter                                                                   
                     output.AppendFormat("{0}{1}", reportPropertiesOutputString, delimiter);
                 }
 
@@ -567,9 +563,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
                     if (objResult != null)
                     {
                         exportedResult = objResult.ToString();
-                        // The TrimEnd result is discarded, so each result's text is appended
-                        // whole, followed by the delimiter.
-                        exportedResult.TrimEnd(delimiter.ToCharArray());  // remove the final trailing delimiter                              
+                        exportedResult = exportedResult.TrimEnd(delimiter.ToCharArray());  // remove the final trailing delimiter                              
                         if (!string.IsNullOrEmpty(exportedResult))
                         {
                             output.AppendFormat("{0}{1}", exportedResult, delimiter);
