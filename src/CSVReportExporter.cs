@@ -415,10 +415,11 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
 
         private static bool IsExcelInstalled()
         {
-            RegistryKey key =
-                Registry.ClassesRoot.OpenSubKey(@"Excel.Application");
-
-            return !(key == null);
+            using (RegistryKey key =
+                Registry.ClassesRoot.OpenSubKey(@"Excel.Application"))
+            {
+                return !(key == null);
+            }
         }
 
         /// <summary>
@@ -505,6 +506,12 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
                 // This fixes that. It shouldnt remove any information from a properly formated report properties output
                 reportPropertiesHeaderString = reportPropertiesHeaderString.TrimEnd(delimiter.ToCharArray());  // remove the final trailing delimiter                                                                   
                 output.AppendFormat("{0}{1}", reportPropertiesHeaderString, delimiter);
+
+                // Without custom headers, the properties header ends the header line by itself
+                if (reportExportData.Headers.Count == 0)
+                {
+                    output.Append(newLine);
+                }
             }
 
             //Write the custom header
@@ -541,7 +548,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
             foreach (ReportExportReportProperties reportProperty in reportExportData.Properties.Reports)
             {
                 // Inform the testsuite of our progress
-                ExportEvent(this, new ReportExportEventArgs(String.Format("Writing Report ({0}/{1}) {2} {3}", ++reportCounter, year, reportProperty.Name, reportProperty.Date)));
+                ExportEvent?.Invoke(this, new ReportExportEventArgs(String.Format("Writing Report ({0}/{1}) {2} {3}", ++reportCounter, year, reportProperty.Name, reportProperty.Date)));
                 
                 // Write the report properties of the current report as a single "row" or line of the file
                 string reportPropertiesOutputString = GetReportPropertiesOutput(reportExportData.Properties.Configuration, reportProperty);
@@ -668,7 +675,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
             // Write the values for each of the enabled properties
             foreach (var enabledReportExportPropertyValue in enabledReportExportPropertyValues)
             {
-                csvOutput.AppendFormat("\"{0}\"{1}", enabledReportExportPropertyValue.Value, delimiter);
+                csvOutput.AppendFormat("\"{0}\"{1}", enabledReportExportPropertyValue.Value.Replace("\"", "\"\""), delimiter);
             }
 
             return csvOutput.ToString();

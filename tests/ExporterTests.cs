@@ -83,11 +83,24 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn.Tests
         [Fact]
         public void ExportsReportsToMemory()
         {
-            CSVReportExporter exporter = TestData.Exporter(messages);
+            // No handler is subscribed to ExportEvent
+            CSVReportExporter exporter = new CSVReportExporter();
 
             Assert.Equal(ReportExportStatus.Succeeded, exporter.StartExport(TestData.Reports(), ExportMethod.Direct));
 
             Assert.Equal(TestData.ExpectedCsv, exporter.ExportedReport.ToString());
+        }
+
+        [Fact]
+        public void PropertiesHeaderEndsItsLineWithoutCustomHeaders()
+        {
+            CSVReportExporter exporter = TestData.Exporter(messages);
+            ReportExportData data = TestData.Reports();
+            data.Headers.Clear();
+
+            Assert.Equal(ReportExportStatus.Succeeded, exporter.StartExport(data, ExportMethod.Direct));
+
+            Assert.Equal(TestData.ExpectedCsv.Replace("Voltage,Current,", ""), exporter.ExportedReport.ToString());
         }
 
         [Fact]
