@@ -492,7 +492,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
             ApplyConfiguration();
 
             // Get the total number of reports we need to export
-            int year = reportExportData.Properties.Reports.Count;
+            int reportCount = reportExportData.Properties.Reports.Count;
 
             // Initialise this value to zero, used to keep track of the number of the reports that have been exported
             int reportCounter = 0;
@@ -548,7 +548,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
             foreach (ReportExportReportProperties reportProperty in reportExportData.Properties.Reports)
             {
                 // Inform the testsuite of our progress
-                ExportEvent?.Invoke(this, new ReportExportEventArgs(String.Format("Writing Report ({0}/{1}) {2} {3}", ++reportCounter, year, reportProperty.Name, reportProperty.Date)));
+                ExportEvent?.Invoke(this, new ReportExportEventArgs(String.Format("Writing Report ({0}/{1}) {2} {3}", ++reportCounter, reportCount, reportProperty.Name, reportProperty.Date)));
                 
                 // Write the report properties of the current report as a single "row" or line of the file
                 string reportPropertiesOutputString = GetReportPropertiesOutput(reportExportData.Properties.Configuration, reportProperty);
