@@ -602,7 +602,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
             // Get the attributes for the currently enabled report properties in the report properties configuration,
             // ordered by "PropertyOrder" so that they are in the same order as defined in "ReportExportPropertiesConfiguration.cs".
             IOrderedEnumerable<ReportExportPropertiesAttribute> orderedEnabledReportExportPropertiesAttributes =
-                from propertyInfo in reportExportPropertiesConfiguration.GetType().GetProperties().Cast<PropertyInfo>()
+                from propertyInfo in reportExportPropertiesConfiguration.GetType().GetProperties()
                 where (propertyInfo.PropertyType == typeof(bool) &&
                        (bool)propertyInfo.GetValue(reportExportPropertiesConfiguration, null) == true &&
                        Attribute.GetCustomAttributes(propertyInfo).Any(x => x is ReportExportPropertiesAttribute))
@@ -638,7 +638,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
             // Get the attributes for the currently enabled report properties in the report properties configuration,
             // ordered by "PropertyOrder" so that they are in the same order as defined in "ReportExportPropertiesConfiguration.cs".
             IOrderedEnumerable<ReportExportPropertiesAttribute> orderedEnabledReportExportPropertiesAttributes =
-                from propertyInfo in reportExportPropertiesConfiguration.GetType().GetProperties().Cast<PropertyInfo>()
+                from propertyInfo in reportExportPropertiesConfiguration.GetType().GetProperties()
                 where (propertyInfo.PropertyType == typeof(bool) &&
                        (bool)propertyInfo.GetValue(reportExportPropertiesConfiguration, null) == true &&
                        Attribute.GetCustomAttributes(propertyInfo).Any(x => x is ReportExportPropertiesAttribute))
@@ -650,7 +650,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
 
             // Get the report export property attributes for the given report
             var enabledReportExportPropertyAttributes =
-                from propertyInfo in reportExportReportProperties.GetType().GetProperties().Cast<PropertyInfo>()
+                from propertyInfo in reportExportReportProperties.GetType().GetProperties()
                 where Attribute.GetCustomAttributes(propertyInfo).Any(x => x is ReportExportPropertiesAttribute)
                 select new
                 {
