@@ -243,9 +243,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
         {
             // Nothing is written to disk here; the result is only reachable through
             // ExportedReport, and exportPath stays empty from Initialise.
-            ReportExportStatus exportStatus = Export(reportExportData);
-
-            return exportStatus;
+            return Export(reportExportData);
         }
 
         /// <summary>
@@ -418,7 +416,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
             using (RegistryKey key =
                 Registry.ClassesRoot.OpenSubKey(@"Excel.Application"))
             {
-                return !(key == null);
+                return key != null;
             }
         }
 
