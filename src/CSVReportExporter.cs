@@ -258,7 +258,7 @@ namespace Rendalor.SELNOVAN.CombiTest.PlugIn
         [EnvironmentPermissionAttribute(SecurityAction.LinkDemand, Unrestricted = true)]
         /// <summary>
         /// Displays the report in an application appropriate to the type of exporter.
-        /// If not possible, the method will be comment (equivalent to doing nothing).
+        /// If not possible, the call is ignored (equivalent to doing nothing).
         /// </summary>
         public override void DisplayExportedReport()
         {               
